@@ -35,7 +35,7 @@ namespace Run16bit
                 // not guaranteed.
                 if (filename.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) 
                 {
-                    giveneggshell = file;
+                    giveneggshell = "C:\\g\\" + filename;
                 } 
             }
             string shellinicontent = File.ReadAllText(shellinifile);
