@@ -52,7 +52,7 @@ namespace Run16bit
                 dosbox.StartInfo.CreateNoWindow = false;
                 // The -c commands run in order: mount, switch to C:, enter WIN, start Windows,
                 // then exit DOSBox once Windows quits.
-                dosbox.StartInfo.Arguments = windir + " -c \"mount c \\\"" + windir + "\\\"\" -c c: -c \"cd win\" -c win -c exit -conf " + configarg;
+                dosbox.StartInfo.Arguments = "\"" + windir + "\" -c \"mount c \\\"" + windir + "\\\"\" -c c: -c \"cd win\" -c win -c exit -conf \"" + configarg + "\"";
 
                 dosbox.StartInfo.WorkingDirectory = workdir;
                 dosbox.Start();
