@@ -11,7 +11,7 @@ namespace Run16bit
         {
             // All paths resolve against the current directory, not the executable's location.
             string shellinifile = Path.GetFullPath("./support/c/WIN/SYSTEM.INI");
-            string giddir = "./support/c/g/"; // for actually running
+            string gdir = "./support/c/g/"; // for actually running
             string installdir = "./what_to_run";
 
             string dosboxpath = Path.GetFullPath("./support/DOSBox-0.74/DOSBox.exe");
@@ -20,11 +20,11 @@ namespace Run16bit
             string configarg = Path.GetFullPath("./support/c/dosbox-0.74.conf");
             string giveneggshell = "";
 
-            Directory.CreateDirectory(giddir);
+            Directory.CreateDirectory(gdir);
             foreach (string file in Directory.EnumerateFiles(installdir))
             {
                 string filename = Path.GetFileName(file);
-                string giveneggfile = Path.Join(giddir, filename);
+                string giveneggfile = Path.Join(gdir, filename);
                 // Files already in the emulated drive are kept, so a changed source file is not
                 // copied again on a later run.
                 if (!File.Exists(giveneggfile))
