@@ -18,30 +18,30 @@ namespace Run16bit
             string workdir = Path.GetDirectoryName(dosboxpath);
             string windir = Path.GetFullPath("./support/c");
             string configarg = Path.GetFullPath("./support/c/dosbox-0.74.conf");
-            string giveneggshell = "";
+            string shellexe = "";
 
             Directory.CreateDirectory(gdir);
             foreach (string file in Directory.EnumerateFiles(installdir))
             {
                 string filename = Path.GetFileName(file);
-                string giveneggfile = Path.Join(gdir, filename);
+                string stagedfile = Path.Join(gdir, filename);
                 // Files already in the emulated drive are kept, so a changed source file is not
                 // copied again on a later run.
-                if (!File.Exists(giveneggfile))
+                if (!File.Exists(stagedfile))
                 {
-                    File.Copy(file, giveneggfile);
+                    File.Copy(file, stagedfile);
                 }
                 // With several .exe files, the last one enumerated wins, and enumeration order is
                 // not guaranteed.
                 if (filename.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) 
                 {
-                    giveneggshell = "C:\\g\\" + filename;
+                    shellexe = "C:\\g\\" + filename;
                 } 
             }
             string shellinicontent = File.ReadAllText(shellinifile);
             // Every "shell=" entry up to the next whitespace is replaced. If no .exe was found,
             // the entry becomes an empty "shell=".
-            shellinicontent = Regex.Replace(shellinicontent, @"shell=\S*", "shell=" + giveneggshell);
+            shellinicontent = Regex.Replace(shellinicontent, @"shell=\S*", "shell=" + shellexe);
             File.WriteAllText(shellinifile, shellinicontent);
            
             // Disposing frees only the handle. DOSBox keeps running, since nothing waits for it.
