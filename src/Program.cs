@@ -16,7 +16,7 @@ namespace Run16bit
 
             string dosboxpath = Path.GetFullPath("./support/DOSBox-0.74/DOSBox.exe");
             string workdir = Path.GetDirectoryName(dosboxpath);
-            string windir = Path.GetFullPath("./support/c");
+            string drivedir = Path.GetFullPath("./support/c");
             string configarg = Path.GetFullPath("./support/c/dosbox-0.74.conf");
             string shellexe = "";
 
@@ -52,7 +52,7 @@ namespace Run16bit
                 dosbox.StartInfo.CreateNoWindow = false;
                 // The -c commands run in order: mount, switch to C:, enter WIN, start Windows,
                 // then exit DOSBox once Windows quits.
-                dosbox.StartInfo.Arguments = "\"" + windir + "\" -c \"mount c \\\"" + windir + "\\\"\" -c c: -c \"cd win\" -c win -c exit -conf \"" + configarg + "\"";
+                dosbox.StartInfo.Arguments = "\"" + drivedir + "\" -c \"mount c \\\"" + drivedir + "\\\"\" -c c: -c \"cd win\" -c win -c exit -conf \"" + configarg + "\"";
 
                 dosbox.StartInfo.WorkingDirectory = workdir;
                 dosbox.Start();
